@@ -77,9 +77,14 @@ public static class Commands
         }
     }
 
+    /// <summary>A press first brings the pointer there, one frame, as a hand would.</summary>
     private static void Mouse(int button, bool held, float x, float y)
     {
-        Host.MousePosition = new Vector2(x, y);
+        if (held)
+        {
+            Host.MousePosition = new Vector2(x, y);
+            Host.Frame();
+        }
         Host.MouseHeld[button] = held;
         Host.Frame();
     }
