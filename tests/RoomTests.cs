@@ -29,6 +29,14 @@ public class RoomTests
     private static void Place(int item, Vector3 point) =>
         Do("click ShopButton", $"click ItemButton(Clone) {item}", "press " + At(point), "release");
 
+    /// <summary>Zooms in, inside the room, and hangs the lamp on the east wall.</summary>
+    private static void HangLamp()
+    {
+        StartRoom();
+        Do("scroll 1", "wait 1");
+        Place(2, new Vector3(4.9f, 1.5f, -1f));
+    }
+
     private static void Drag(Vector3 from, Vector3 to) => Do("press " + At(from), "move " + At(to) + " 30", "release");
 
     private static float Slot(Transform piece, int slot, string property)
@@ -73,9 +81,7 @@ public class RoomTests
     [Fact]
     public void D2_AWallItemHangsOnTheWallFacingIntoTheRoom()
     {
-        StartRoom();
-        Do("scroll 1", "wait 1");
-        Place(2, new Vector3(4.9f, 1.5f, -1f));
+        HangLamp();
         Transform lamp = Piece("Lamp");
         Assert.Equal(new Vector3(4.9f, 1.5f, -1f).ToString(), lamp.position.ToString());
         Assert.Equal(new Vector3(-1f, 0f, 0f).ToString(), lamp.forward.ToString());
@@ -115,9 +121,7 @@ public class RoomTests
     [Fact]
     public void D4_AWallPieceMovesOverTheWall()
     {
-        StartRoom();
-        Do("scroll 1", "wait 1");
-        Place(2, new Vector3(4.9f, 1.5f, -1f));
+        HangLamp();
         Drag(new Vector3(4.9f, 1.5f, -1f), new Vector3(4.9f, 2f, -3f));
         Assert.Equal(new Vector3(4.9f, 2f, -3f).ToString(), Piece("Lamp").position.ToString());
     }
@@ -197,9 +201,7 @@ public class RoomTests
     [Fact]
     public void Tabs_ShowOnlyWithMoreThanOneSlot()
     {
-        StartRoom();
-        Do("scroll 1", "wait 1");
-        Place(2, new Vector3(4.9f, 1.5f, -1f));
+        HangLamp();
         Assert.False(Find("TabsPanel").activeSelf);
         Assert.True(Find("PalettePanel").activeSelf);
         Do("click Swatch(Clone) 1");

@@ -198,14 +198,15 @@ namespace UnityEngine
             }
 
             BoxCollider[] colliders = LiveColliders().ToArray();
+            bool[] withBody = colliders.Select(c => c.GetComponent<Rigidbody>() != null).ToArray();
             var now = new Dictionary<(int, int), (Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
             {
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
+                    if (!withBody[i] && !withBody[j]) continue;
                     BoxCollider a = colliders[i], b = colliders[j];
                     if (a.gameObject == b.gameObject || _ignored.Contains(Key(a, b))) continue;
-                    if (a.GetComponent<Rigidbody>() == null && b.GetComponent<Rigidbody>() == null) continue;
                     if (Overlap(a, b)) now[Key(a, b)] = (a, b);
                 }
             }
