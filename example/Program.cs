@@ -25,7 +25,7 @@ public static class Program
         while ((line = Console.ReadLine()) != null)
         {
             try { Commands.Run(line); }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidOperationException)
             {
                 Console.WriteLine("? " + line.Trim());
             }
@@ -73,6 +73,23 @@ public static class Commands
             case "touch2": Touches(F(1), F(2), F(3), (int)F(4, 10f), 2); break;
             case "click": Click(w[1], (int)F(2, 1f)); break;
             case "show": Show(w.Length > 1 ? w[1] : ""); break;
+            case "edit": Host.LeavePlayMode(); break;
+            case "play": Host.EnterPlayMode(); break;
+            case "add":
+                GameObject prefab = Host.AllObjects.First(go => go.name == w[1] && go.transform.parent?.name == "Prefabs");
+                UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+                break;
+            case "set":
+                object value = Host.Inspect(Host.AllObjects.First(go => go.name == w[1]), w[2], w[3..]);
+                Console.WriteLine($"{w[1]} {w[2]} = {(value is UnityEngine.Object asset ? asset.name : value)}");
+                break;
+            case "menu":
+                if (!Host.RunContextMenu(Host.AllObjects.First(go => go.name == w[1]), string.Join(' ', w[2..])))
+                {
+                    Console.WriteLine("no menu item " + string.Join(' ', w[2..]));
+                }
+                break;
+            case "gizmos": Gizmos(w.Length > 1 ? w[1] : ""); break;
             default: throw new ArgumentException(w[0]);
         }
     }
@@ -127,6 +144,16 @@ public static class Commands
         button.onClick.Invoke();
         Host.Frame();
         Host.PointerOverUI = false;
+    }
+
+    /// <summary>What the scene view draws: the wire cubes, then the last frame's debug lines.</summary>
+    private static void Gizmos(string prefix)
+    {
+        foreach (WireCube cube in Host.DrawGizmos(prefix))
+        {
+            Console.WriteLine($"wire cube at {cube.Center} size {cube.Size} {cube.Color}");
+        }
+        foreach (Line line in Host.Lines) Console.WriteLine($"line {line.Start} to {line.End} {line.Color}");
     }
 
     private static void Show(string prefix)

@@ -1,6 +1,8 @@
 // The room scene (build index 1), as its scene file would hold it: the room, the camera, the shop,
-// the edit panel and palette, the furniture assets and their prefabs.
+// the edit panel and palette, the furniture assets and their prefabs; the item assets are registered
+// with the asset database, one more (the table) than the shop's list holds.
 using System.Collections.Generic;
+using EngineStandIn;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
@@ -85,6 +87,12 @@ public static class RoomScene
             Item("Lamp", prefabs, true, new Vector3(0.6f, 0.6f, 0.2f), new Vector3(0f, 0f, 0.1f),
                 Slot("Shade", Style("Warm", 0f, 0.5f, new Vector4(1f, 1f, 0f, 0f), true), Style("Off", 0f, 0.5f, new Vector4(1f, 1f, 0f, 0f))))
         };
+        FurnitureItemSO table = Item("Table", prefabs, false, new Vector3(1.2f, 0.8f, 0.8f), Vector3.zero,
+            Slot("Top", Style("Walnut", 0f, 0.4f, new Vector4(0.5f, 0.5f, 0f, 0f)), Style("Glass", 0f, 0.9f, new Vector4(0.5f, 0.5f, 0.5f, 0f))));
+        foreach (FurnitureItemSO item in new List<FurnitureItemSO>(shop.items) { table })
+        {
+            Host.RegisterAsset("Assets/Furniture/" + item.name + ".asset", item);
+        }
     }
 
     private static GameObject Wall(string name, Vector3 position, Vector3 size)

@@ -202,7 +202,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying => true;
+        public static bool isPlaying => Host.IsPlaying;
     }
 
     public static class Debug
@@ -210,8 +210,8 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine("[Log] " + message);
         public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
         public static void LogError(object message) => Console.WriteLine("[Error] " + message);
-        /// <summary>There is no renderer, so nothing is drawn.</summary>
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        /// <summary>Recorded for the scene view for the frame that drew it.</summary>
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) => Host.Lines.Add(new Line(start, end, color));
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -247,5 +247,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+    public sealed class ContextMenu : Attribute
+    {
+        internal readonly string itemName;
+
+        public ContextMenu(string itemName) { this.itemName = itemName; }
+    }
 }

@@ -136,11 +136,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Editor drawing; there is no editor, so nothing is drawn.</summary>
+    /// <summary>The scene view's drawing: each wire cube is recorded in world space for the host.</summary>
     public static class Gizmos
     {
-        public static Color color { get; set; }
-        public static Matrix4x4 matrix { get; set; }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.Identity;
+
+        public static void DrawWireCube(Vector3 center, Vector3 size) =>
+            Host.WireCubes.Add(new WireCube(matrix.MultiplyPoint(center), Vector3.Scale(matrix.scale, size), color));
     }
 }

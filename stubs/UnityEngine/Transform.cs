@@ -123,5 +123,10 @@ namespace UnityEngine
         internal Vector3 position;
         internal Quaternion rotation;
         internal Vector3 scale;
+
+        internal static Matrix4x4 Identity => new Matrix4x4 { rotation = Quaternion.identity, scale = Vector3.one };
+
+        /// <summary>Scales, turns, then moves the point.</summary>
+        internal Vector3 MultiplyPoint(Vector3 point) => position + rotation * Vector3.Scale(scale, point);
     }
 }
