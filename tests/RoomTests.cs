@@ -258,6 +258,9 @@ public class RoomTests
         Assert.True(Shown("WallEast") && Shown("WallSouth"));
         Assert.False(Shown("PillarNW"));
         Assert.True(Shown("PillarNE") && Shown("PillarSW") && Shown("PillarSE"));
+        Do("gizmos");
+        Assert.Equal(new[] { "red 5", "green -5", "green 0", "red 0" },
+            EngineStandIn.Host.Lines.Select(l => (l.Color.r == 1f ? "red " : "green ") + l.End.z));
         Do("press 540 900", "move 652.5 900", "release", "wait 1");
         Assert.False(Shown("WallNorth"));
         Assert.True(Shown("WallWest") && Shown("WallEast"));

@@ -16,6 +16,7 @@ public static class Scene
         Host.Touches.Clear();
         UnityEngine.Random.InitState(1);
         Scenes.Register();
+        Host.IsPlaying = true;
         Host.LoadScene(buildIndex);
     }
 
