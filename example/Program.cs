@@ -80,14 +80,12 @@ public static class Commands
                 UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
                 break;
             case "set":
-                object value = Host.Inspect(Host.AllObjects.First(go => go.name == w[1]), w[2], w[3..]);
+                object value = Host.Inspect(Named(w[1]), w[2], w[3..]);
                 Console.WriteLine($"{w[1]} {w[2]} = {(value is UnityEngine.Object asset ? asset.name : value)}");
                 break;
             case "menu":
-                if (!Host.RunContextMenu(Host.AllObjects.First(go => go.name == w[1]), string.Join(' ', w[2..])))
-                {
-                    Console.WriteLine("no menu item " + string.Join(' ', w[2..]));
-                }
+                string item = string.Join(' ', w[2..]);
+                if (!Host.RunContextMenu(Named(w[1]), item)) Console.WriteLine("no menu item " + item);
                 break;
             case "gizmos": Gizmos(w.Length > 1 ? w[1] : ""); break;
             default: throw new ArgumentException(w[0]);
@@ -145,6 +143,9 @@ public static class Commands
         Host.Frame();
         Host.PointerOverUI = false;
     }
+
+    /// <summary>The first object so named, active or not.</summary>
+    private static GameObject Named(string name) => Host.AllObjects.First(go => go.name == name);
 
     /// <summary>What the scene view draws: the wire cubes, then the last frame's debug lines.</summary>
     private static void Gizmos(string prefix)

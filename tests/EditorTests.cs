@@ -1,6 +1,5 @@
 // The editor's jobs, E1 to E4, through the example's editor commands, and the rules they rest on.
 using System;
-using System.IO;
 using System.Linq;
 using EngineStandIn;
 using Player;
@@ -14,23 +13,13 @@ public class EditorTests
 
     private static TruckBedVisuals Bed => Get<TruckBedVisuals>("Truck");
 
-    private static float Smoothness(string name, int slot)
-    {
-        MaterialPropertyBlock block = new MaterialPropertyBlock();
-        Get<Renderer>(name).GetPropertyBlock(block, slot);
-        return block.GetFloat(Shader.PropertyToID("_Smoothness"));
-    }
+    private static float Smoothness(string name, int slot) => RoomTests.Slot(Find(name).transform, slot, "_Smoothness");
 
     [Fact]
     public void E1_TheMenuAddsTheProjectsMissingItemsOnceAndTheShopOffersThem()
     {
         Start(1);
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        Do("edit", FindAllFurniture, FindAllFurniture);
-        Console.SetOut(console);
-        Assert.Contains("Каталог мебели успешно обновлен", log.ToString());
+        Assert.Contains("Каталог мебели успешно обновлен", Output(() => Do("edit", FindAllFurniture, FindAllFurniture)));
         Assert.Equal(new[] { "Sofa", "Lamp", "Table" }, Get<ShopManager>("ShopManager").items.Select(i => i.name));
         Do("play", "wait 0.1", "click ShopButton");
         Assert.Equal(3, Active("ItemButton(Clone)").Length);

@@ -1,6 +1,5 @@
 // The road scene's jobs, R1 to R12, and the rules they rest on.
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Boxes;
@@ -158,12 +157,7 @@ public class RoadTests
         Assert.Equal(4, lost);
         GameEvents.OnBoxAddedToTruck -= onAdded;
         GameEvents.OnBoxLostFromTruck -= onLost;
-        StringWriter log = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(log);
-        Collect(2);
-        Console.SetOut(console);
-        Assert.Contains("Собрана мебель!", log.ToString());
+        Assert.Contains("Собрана мебель!", Output(() => Collect(2)));
         Assert.Equal("Собрано: 0", Text("BoxesText"));
     }
 

@@ -39,7 +39,7 @@ public class RoomTests
 
     private static void Drag(Vector3 from, Vector3 to) => Do("press " + At(from), "move " + At(to) + " 30", "release");
 
-    private static float Slot(Transform piece, int slot, string property)
+    internal static float Slot(Transform piece, int slot, string property)
     {
         MaterialPropertyBlock block = new MaterialPropertyBlock();
         piece.GetComponent<Renderer>().GetPropertyBlock(block, slot);

@@ -45,4 +45,15 @@ public static class Scene
     public static T Get<T>(string name) => Find(name).GetComponent<T>();
 
     public static string Text(string name) => Get<TextMeshProUGUI>(name).text;
+
+    /// <summary>What the action prints.</summary>
+    public static string Output(System.Action action)
+    {
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try { action(); }
+        finally { System.Console.SetOut(console); }
+        return log.ToString();
+    }
 }

@@ -67,7 +67,7 @@ namespace EngineStandIn
         {
             foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
             {
-                FieldInfo field = FindField(script.GetType(), fieldName);
+                FieldInfo field = Cloning.SerializedFields(script.GetType()).FirstOrDefault(f => f.Name == fieldName);
                 if (field == null) continue;
                 field.SetValue(script, Parse(field.FieldType, values));
                 Send(script, "OnValidate");
@@ -76,26 +76,15 @@ namespace EngineStandIn
             throw new ArgumentException(fieldName);
         }
 
-        private static FieldInfo FindField(Type type, string name)
-        {
-            for (Type t = type; t != typeof(Component); t = t.BaseType)
-            {
-                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null && (field.IsPublic || field.IsDefined(typeof(SerializeField)))) return field;
-            }
-            return null;
-        }
-
         private static object Parse(Type type, string[] values)
         {
-            float[] n = typeof(Object).IsAssignableFrom(type) || type == typeof(bool) ? null
-                : values.Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            float N(int i) => float.Parse(values[i], CultureInfo.InvariantCulture);
             if (type == typeof(bool)) return bool.Parse(values[0]);
-            if (type == typeof(int)) return (int)n[0];
-            if (type == typeof(float)) return n[0];
-            if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
-            if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n[2]);
-            if (type == typeof(Vector4)) return new Vector4(n[0], n[1], n[2], n[3]);
+            if (type == typeof(int)) return (int)N(0);
+            if (type == typeof(float)) return N(0);
+            if (type == typeof(Vector2)) return new Vector2(N(0), N(1));
+            if (type == typeof(Vector3)) return new Vector3(N(0), N(1), N(2));
+            if (type == typeof(Vector4)) return new Vector4(N(0), N(1), N(2), N(3));
             if (typeof(Object).IsAssignableFrom(type))
             {
                 return Assets.Select(a => a.asset).FirstOrDefault(a => type.IsInstanceOfType(a) && a.name == values[0])
@@ -154,8 +143,7 @@ namespace UnityEditor
 
         public static string GUIDToAssetPath(string guid) => Host.Assets.FirstOrDefault(a => a.guid == guid).path ?? "";
 
-        public static T LoadAssetAtPath<T>(string path) where T : Object =>
-            Host.Assets.Select(a => a.path == path ? a.asset as T : null).FirstOrDefault(a => a != null);
+        public static T LoadAssetAtPath<T>(string path) where T : Object => Host.Assets.FirstOrDefault(a => a.path == path).asset as T;
 
         private static bool IsOfType(Type type, string name) => type != null && (type.Name == name || IsOfType(type.BaseType, name));
     }
