@@ -30,6 +30,11 @@ namespace UnityEngine
             _localScale = new Vector3(worldScale.x / parentScale.x, worldScale.y / parentScale.y, worldScale.z / parentScale.z);
         }
 
+        public void DetachChildren()
+        {
+            foreach (Transform child in _children.ToArray()) child.SetParent(null);
+        }
+
         /// <summary>A snapshot of the children, so they may be destroyed while it is walked.</summary>
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
