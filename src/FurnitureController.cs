@@ -68,7 +68,8 @@ public class FurnitureController : MonoBehaviour
         }
         else if (currentItemData != null)
         {
-            if (Input.GetMouseButtonDown(0) && !shopPanel.activeSelf && !IsPointerOverUI())
+            // _isInteracting stays set while the item loads, so a second click spawns nothing.
+            if (Input.GetMouseButtonDown(0) && !_isInteracting && !shopPanel.activeSelf && !IsPointerOverUI())
             {
                 TryPlaceFurniture();
             }

@@ -79,6 +79,12 @@ public class FurnitureObject : MonoBehaviour
         _highlightBox.SetActive(false);
     }
 
+    private void OnDestroy()
+    {
+        // The material was made here, so it is not destroyed with the object.
+        if (_highlightMaterial != null) Destroy(_highlightMaterial);
+    }
+
     public void SetEditMode(bool active)
     {
         if (_highlightBox != null)

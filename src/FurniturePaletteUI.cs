@@ -39,9 +39,10 @@ public class FurniturePaletteUI : MonoBehaviour
         _selectedSlotIndex = 0;
 
         GenerateTabs();
+        palettePanel.SetActive(true);
+        // Hides the panel again when the first slot has no styles.
         ShowColorsForSlot(_selectedSlotIndex);
 
-        palettePanel.SetActive(true);
         // Tabs appear only when there is more than one slot to choose between.
         tabsPanel.SetActive(furniture.runtimeItemData.configurableSlots.Count > 1); 
     }
@@ -73,6 +74,9 @@ public class FurniturePaletteUI : MonoBehaviour
     private void ShowColorsForSlot(int slotIndex)
     {
         foreach (Transform child in colorsContainer) Destroy(child.gameObject);
+        // Destroy takes effect at the end of the frame, so the old swatches leave the container now
+        // and the layout below measures only the new ones.
+        colorsContainer.DetachChildren();
 
         FurnitureSlotData currentSlot = _currentFurniture.runtimeItemData.configurableSlots[slotIndex];
 

@@ -82,7 +82,7 @@ public class RoadManager : MonoBehaviour
         if (currentX < 0f)
             return laneXPositions[Random.Range(0, 2)];
         else
-            return laneXPositions[Random.Range(2, 4)];
+            return laneXPositions[Random.Range(laneXPositions.Length - 2, laneXPositions.Length)];
     }
 
     public int GetLanesCount()

@@ -105,6 +105,8 @@ public class RoadTests
         Vector3 from = car.position;
         Do("wait 0.5");
         Assert.Equal(4f, Vector3.Dot(car.position - from, car.forward), 1);
+        RoadManager.Instance.laneXPositions = new[] { -3.5f, 0f, 3.5f };
+        Assert.All(Enumerable.Range(0, 20), _ => Assert.Contains(RoadManager.Instance.GetRandomSideLaneX(0f), new[] { 0f, 3.5f }));
     }
 
     [Fact]

@@ -186,6 +186,8 @@ public class RoomTests
         StartRoom();
         Place(1, Vector3.zero);
         Transform sofa = Piece("Sofa");
+        Active("Tab(Clone)")[1].GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(2, Find("ColorsContainer").transform.Cast<Transform>().Count());
         Do("click Tab(Clone) 2");
         Assert.Equal(new[] { "Grey", "Red" }, Active("Swatch(Clone)").Select(s => s.GetComponent<Image>().sprite.name));
         Do("click Swatch(Clone) 2");
