@@ -93,14 +93,14 @@ public class CameraController : MonoBehaviour
         }
         else if (Input.touchCount == 2)
         {
-            Touch touchOne = Input.GetTouch(0);
-            Touch touchTwo = Input.GetTouch(1);
+            Touch touchZero = Input.GetTouch(0);
+            Touch touchOne = Input.GetTouch(1);
 
-            Vector2 touchZeroPrevPos = touchOne.position - touchOne.deltaPosition;
-            Vector2 touchOnePrevPos = touchTwo.position - touchTwo.deltaPosition;
+            Vector2 touchZeroPrevPos = touchZero.position - touchZero.deltaPosition;
+            Vector2 touchOnePrevPos = touchOne.position - touchOne.deltaPosition;
 
             float prevTouchDeltaMag = (touchZeroPrevPos - touchOnePrevPos).magnitude;
-            float touchDeltaMag = (touchOne.position - touchTwo.position).magnitude;
+            float touchDeltaMag = (touchZero.position - touchOne.position).magnitude;
             float deltaMagnitudeDiff = touchDeltaMag - prevTouchDeltaMag;
 
             // Fingers spreading gives a positive diff and zooms in. For example, 40 px × 0.05
@@ -115,7 +115,7 @@ public class CameraController : MonoBehaviour
             // one frame.
             if (_targetDistance <= zoomThresholdForPan)
             {
-                Vector2 twoFingerDelta = (touchOne.deltaPosition + touchTwo.deltaPosition) / 2f;
+                Vector2 twoFingerDelta = (touchZero.deltaPosition + touchOne.deltaPosition) / 2f;
                 ApplyPan(twoFingerDelta.x, twoFingerDelta.y);
             }
         }
@@ -181,9 +181,9 @@ public class CameraController : MonoBehaviour
     {
         // Плавно подтягиваем текущие значения к целевым
         currentAngle = Mathf.SmoothDamp(currentAngle, _targetAngle, ref _angleVelocity, smoothTime);
-        targetY = Mathf.SmoothDamp(targetY, this._targetY, ref _yVelocity, smoothTime);
-        distance = Mathf.SmoothDamp(distance, this._targetDistance, ref _distanceVelocity, smoothTime);
-        _currentPanOffset = Vector2.SmoothDamp(_currentPanOffset, this._targetPanOffset, ref _panVelocity, smoothTime);
+        targetY = Mathf.SmoothDamp(targetY, _targetY, ref _yVelocity, smoothTime);
+        distance = Mathf.SmoothDamp(distance, _targetDistance, ref _distanceVelocity, smoothTime);
+        _currentPanOffset = Vector2.SmoothDamp(_currentPanOffset, _targetPanOffset, ref _panVelocity, smoothTime);
     }
 
     void UpdateCameraPosition()
