@@ -86,12 +86,12 @@ namespace Player
             {
                 for (int col = 0; col < columns; col++)
                 {
-                    for (int ro = 0; ro < rows; ro++)
+                    for (int row = 0; row < rows; row++)
                     {
                         Vector3 gizmoPos = new Vector3(
                             col * spacing.x,
                             layer * spacing.y,
-                            -ro * spacing.z 
+                            -row * spacing.z 
                         );
                         Gizmos.DrawWireCube(gizmoPos, boxSize);
                     }
@@ -113,14 +113,14 @@ namespace Player
             int indexInLayer = index % perLayer;
 
             int col = indexInLayer % columns;
-            int ro = indexInLayer / columns;
+            int row = indexInLayer / columns;
 
             Vector3 spacing = boxSize + boxPadding;
 
             Vector3 localPos = new Vector3(
                 col * spacing.x,
                 layerIndex * spacing.y,
-                -ro * spacing.z 
+                -row * spacing.z 
             );
 
             GameObject newBox = SimpleObjectPool.Instance.Get(visualBoxPrefab, bedStartPoint.position, bedStartPoint.rotation);
@@ -137,8 +137,8 @@ namespace Player
             // the truck.
             if (rb != null) rb.isKinematic = true;
 
-            Collider col_box = newBox.GetComponent<Collider>();
-            if (col_box != null) col_box.enabled = false;
+            Collider boxCollider = newBox.GetComponent<Collider>();
+            if (boxCollider != null) boxCollider.enabled = false;
 
             _stackedBoxes.Push(newBox);
         }
