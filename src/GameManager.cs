@@ -59,7 +59,7 @@ public class GameManager : MonoBehaviour
         UpdateUI();
     }
 
-    private void OnBoxCollected(Boxes.BoxData boxData)
+    private void OnBoxCollected(BoxData boxData)
     {
         // Boxes that land after the round ends are ignored.
         if (!_isPlaying) return;
