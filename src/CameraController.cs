@@ -24,7 +24,7 @@ public class CameraController : MonoBehaviour
     /// </summary>
     [SerializeField] private float currentAngle = -45f;
 
-    [Header("Настройки смещения (Pan - НОВОЕ)")]
+    [Header("Настройки смещения (Pan)")]
     [Tooltip("Скорость смещения камеры по горизонтали")]
     public float panSpeed = 0.03f;
     [Tooltip("При каком отдалении камеры разрешено смещение? (Если отдалить дальше - смещение сбросится)")]

@@ -38,7 +38,7 @@ public class RandomLaneChangingBehavior : ICarBehavior
     {
         if (car.roadManager != null)
         {
-            // Теперь просто получаем выбранную полосу и устанавливаем её как цель.
+            // Получаем выбранную полосу и устанавливаем её как цель.
             car.TargetX = car.roadManager.GetRandomSideLaneX(car.TargetX);
 
             // Сбрасываем таймер в вызывающем методе (UpdateBehavior)
