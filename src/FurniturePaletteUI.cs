@@ -39,8 +39,7 @@ public class FurniturePaletteUI : MonoBehaviour
         _selectedSlotIndex = 0;
 
         GenerateTabs();
-        palettePanel.SetActive(true);
-        // Hides the panel again when the first slot has no styles.
+        // Shows the palette, or hides it when the first slot has no styles.
         ShowColorsForSlot(_selectedSlotIndex);
 
         // Tabs appear only when there is more than one slot to choose between.
