@@ -169,7 +169,7 @@ public class RoomTests
         Place(1, new Vector3(2f, 0f, 1f));
         Transform third = Active("Sofa(Clone)")[2].transform;
         Drag(new Vector3(2f, 0f, 1f), new Vector3(-1.5f, 0f, 1f));
-        Do("click Rotate", "click Rotate90");
+        Do("click Rotate", "click Rotate90", "wait 0.1");
         Assert.Equal(new Color(1f, 0f, 0f, 0.4f), Highlight(third));
         Do("click Move");
         Drag(new Vector3(-1.5f, 0f, 1f), new Vector3(-1.5f, 0f, 2.5f));
